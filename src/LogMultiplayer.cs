@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Oblerio
+{
+	public class LogMultiplayer : MonoBehaviour
+	{
+		void Start()
+		{
+			
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Oblerio
+{
+    public class ScoreCanvasRow : MonoBehaviour
+    {
+        public Image ScorePanel;
+        public Text ScoreText;
+        public Image NamePanel;
+        public Text NameText;
+
+        void Start()
+        {
+
+        }
+    }
+}
