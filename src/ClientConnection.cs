@@ -161,7 +161,7 @@ public class ClientConnection : MonoBehaviour {
 	}
 	
 	void Server_OnReceive (NetworkConnection connection, int channel_id, byte[] data) {
-		var reader = new NetworkReader(data );
+		var reader = new TpsNetworkReader(data );
 		NetworkMessageType type = reader.ReadMessageType();
 		// Handlers in MessageHandlers take precedence and then the message is not passed to
 		// OnReceive.

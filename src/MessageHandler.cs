@@ -4,9 +4,9 @@ using UnityEngine.Networking;
 namespace Oblerio
 {
     /// <summary>
-    /// Signature of the weapons' remote handlers; they read their payload from reader in the order
-    /// the sender wrote it.
+    /// Signature of the message handlers of both network versions (handlers may take a PlayerInfo and a
+    /// NetworkReader); they read their payload from reader in the order the sender wrote it.
     /// </summary>
-    public delegate void MessageHandler(PlayerInfo pi, NetworkMessageType message_type, NetworkReader reader);
+    public delegate void MessageHandler(NetworkConnection connection, NetworkMessageType message_type, TpsNetworkReader reader);
     public delegate void NetworkConnectionMessage(NetworkConnection connection, NetworkReader reader, int channel_id, byte[] data);
 }

@@ -4,9 +4,8 @@ namespace Oblerio {
 	/// <summary>
 	/// One peer link on a NetworkSocket, identified by the transport connection ID.
 	/// </summary>
-	public class NetworkConnection {
+	public class NetworkConnection : PlayerInfo {
 		public NetworkSocket Socket;
-		public int ID;
 		public int Port;
 		public string Address;
 

@@ -45,7 +45,7 @@ namespace Oblerio {
 		/// false is returned in every case.
 		/// </summary>
 		public bool ApplyHit (int source_id, HitSourceType source_type, Vector3 source, Vector3 direction, Vector3 point, int amount) {
-			if (source_type != HitSourceType.Bullet) {
+			if (source_type != HitSourceType.PlayerShoot) {
 				return false;
 			}
 

@@ -82,7 +82,7 @@ public class RoomManager : MonoBehaviour {
 
 			if (handlers.ContainsKey (type)) {
 				// Root player info
-				handlers[type](null, type, reader );
+				handlers[type](null, type, (TpsNetworkReader)reader );
 			}
 			else {
 				Debug.Log ("NetworkObject don't have handler: (" + oid + ") " + type);

@@ -1,0 +1,68 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Oblerio
+{
+	/// <summary>
+	/// The body this device plays: its team, weapons, movement and health, and the player's camera.
+	/// </summary>
+	public class LocalPlayer : Player
+	{
+		[HideInInspector]
+		public TeamPlayer Team;
+		[HideInInspector]
+		public WeaponManagerLocal Shoot;
+		[HideInInspector]
+		public PlayerClientMove Move;
+		[HideInInspector]
+		public PlayerHealth Health;
+
+		public string PlayerName;
+
+		protected override void Awake()
+		{
+			base.Awake();
+			Team = GetComponent<TeamPlayer>();
+			Shoot = GetComponent<WeaponManagerLocal>();
+			Move = GetComponent<PlayerClientMove>();
+			Health = GetComponent<PlayerHealth>();
+			PlayerName = SystemInfo.deviceModel;
+
+			CameraSpawn.OnCameraSpawn(OnCameraSpawn);
+		}
+
+		void Start()
+		{
+			if (net.manager != null)
+				StartCoroutine(send_position());
+		}
+
+		/// <summary>
+		/// In a room the body's position goes to the other players 20 times a second.
+		/// </summary>
+		IEnumerator send_position()
+		{
+			var wait = new WaitForSeconds(0.05f);
+			while (true)
+			{
+				yield return wait;
+				var writer = net.InitWriter(NetworkMessageType.PlayerPosition);
+				writer.Write(transform.position);
+				writer.Write(transform.rotation.eulerAngles.y);
+				writer.Write(Move != null && Move.IsGrounded);
+				net.SendUnReliable(writer.AsArray());
+			}
+		}
+
+		void OnCameraSpawn(PlayerCamera cam)
+		{
+			Camera = cam;
+		}
+
+		public void HideBody()
+		{
+			foreach (var r in GetComponentsInChildren<Renderer>())
+				r.enabled = false;
+		}
+	}
+}
