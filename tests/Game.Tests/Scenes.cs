@@ -18,6 +18,7 @@ namespace Oblerio.Tests
 		public virtual void Dispose ()
 		{
 			Host.Reset ();
+			System.IO.File.Delete (Host.PlayerPrefsFile);
 		}
 
 		protected static GameObject Object (string name, Transform parent = null)
