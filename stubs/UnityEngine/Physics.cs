@@ -1,5 +1,6 @@
-// Engine stand-in: colliders as world-aligned boxes, ray and sphere casts against them, rigid bodies integrated
-// each fixed step without collision response, and trigger/collision enter messages on first overlap.
+// Engine stand-in: colliders as boxes, ray and sphere casts against them turned with their objects, rigid bodies
+// integrated each fixed step without collision response, and trigger/collision enter messages on first overlap
+// (of world-aligned bounds).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,13 +37,19 @@ namespace UnityEngine
 		internal abstract Vector3 half_size { get; }
 		internal abstract Vector3 local_center { get; }
 
+		/// The collider's box in its own frame: world center and scaled half extents.
+		internal void box (out Vector3 c, out Vector3 h)
+		{
+			c = transform.TransformPoint (local_center);
+			h = half_size;
+			var s = transform.lossyScale;
+			h = new Vector3 (Math.Abs (h.x * s.x), Math.Abs (h.y * s.y), Math.Abs (h.z * s.z));
+		}
+
 		/// World-aligned bounds of the collider: its center and half extents.
 		internal void bounds (out Vector3 min, out Vector3 max)
 		{
-			var c = transform.TransformPoint (local_center);
-			var h = half_size;
-			var s = transform.lossyScale;
-			h = new Vector3 (Math.Abs (h.x * s.x), Math.Abs (h.y * s.y), Math.Abs (h.z * s.z));
+			box (out var c, out var h);
 			var r = transform.rotation;
 			var e = Vector3.zero;
 			foreach (var axis in new[] { new Vector3 (h.x, 0, 0), new Vector3 (0, h.y, 0), new Vector3 (0, 0, h.z) }) {
@@ -149,7 +156,7 @@ namespace UnityEngine
 			return SphereCast (origin, radius, direction, out hitInfo, maxDistance, all_layers);
 		}
 
-		/// The nearest collider whose bounds, grown by the radius, the ray enters; bounds that hold the start are skipped.
+		/// The nearest collider whose box (turned with it), grown by the radius, the ray enters; boxes that hold the start are skipped.
 		public static bool SphereCast (Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = new RaycastHit ();
@@ -157,10 +164,13 @@ namespace UnityEngine
 			if (dir.sqrMagnitude == 0f) return false;
 			bool found = false;
 			foreach (var col in colliders (layerMask)) {
-				col.bounds (out var min, out var max);
-				var grow = new Vector3 (radius, radius, radius);
-				if (enter (origin, dir, min - grow, max + grow, out float t, out var normal) && t <= maxDistance
+				col.box (out var c, out var h);
+				h += new Vector3 (radius, radius, radius);
+				var r = col.transform.rotation;
+				var inv = Quaternion.Inverse (r);
+				if (enter (inv * (origin - c), inv * dir, -h, h, out float t, out var normal) && t <= maxDistance
 					&& (!found || t < hitInfo.distance)) {
+					normal = r * normal;
 					found = true;
 					hitInfo = new RaycastHit { distance = t, normal = normal, collider = col, point = origin + dir * t - normal * radius };
 				}

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -82,6 +83,70 @@ namespace Oblerio.Tests
 			Host.Run (4f);
 			Assert.Equal ("DoorA\nDoorB\n", log.text);
 			Assert.True (b.activeSelf);
+		}
+
+		[Fact]
+		public void SpawnersPlaceTheirObjectsAndLevelPartsTurn ()
+		{
+			Transform body = null, point = null, volume = null, runner = null, wheel = null, rider = null;
+			Host.Scene (() => {
+				point = Object ("Point").transform;
+				point.gameObject.tag = "SpawnPoint";
+				point.position = new Vector3 (3f, 0f, 4f);
+				point.rotation = Quaternion.Euler (0f, 90f, 0f);
+				body = Object ("Body").transform;
+				PlayerTests.Set (body.gameObject.AddComponent<PlayerSpawnPosition> (), "PlayerBody", body);
+				volume = Object ("Volume").transform;
+				volume.position = point.position;
+				volume.gameObject.AddComponent<SpawnVolumeSettings> ().Prefab = Host.Prefab ("Settings", null);
+				runner = Object ("Runner").transform;
+				runner.gameObject.AddComponent<Animator> ();
+				runner.gameObject.AddComponent<Player03> ();
+				wheel = Object ("Wheel").transform;
+				wheel.gameObject.AddComponent<LevelPart06Rotate01> ();
+				rider = Object ("Rider", wheel).transform;
+				rider.gameObject.AddComponent<LevelPart06Rotate02> ();
+			});
+			Host.SetAxis ("Horizontal", 1f);
+			Host.SetAxis ("Vertical", 1f);
+			Host.Run (1f);
+			Assert.Equal (point.position, body.position);
+			Assert.Equal (90f, body.rotation.eulerAngles.y, 1);
+			Assert.Equal (point.position, volume.GetChild (0).position);
+			Assert.Equal (1f, runner.GetComponent<Animator> ().GetFloat ("speed"), 3);
+			Assert.InRange (runner.rotation.eulerAngles.y, 1f, 45f);
+			Assert.Equal (5f, wheel.rotation.eulerAngles.z, 1);
+			Assert.Equal (0f, Vector3.Angle (rider.up, Vector3.up), 1);
+		}
+
+		[Fact]
+		public void LogoShowsOnlyOnRiftAndHudRowsStackForTheirTime ()
+		{
+			var row = Host.Prefab ("Row", r => {
+				var hud_row = r.AddComponent<HudLogRow> ();
+				hud_row.Text = r.AddComponent<Text> ();
+				hud_row.Height = 30f;
+				r.AddComponent<Image> ().color = new Color (0f, 0f, 0f, 0.5f);
+			});
+			var logos = new Canvas[2];
+			foreach (var type in new[] { BuildType.WindowsRift, BuildType.Windows }) {
+				PlatformInfo.BuildType = type;
+				Host.Scene (() => Object ("Logo").AddComponent<LogoCanvas> ().gameObject.AddComponent<Canvas> ());
+				Host.Frames (1);
+			}
+			PlatformInfo.BuildType = BuildType.None;
+			Assert.Equal (new[] { true, false }, UnityEngine.Object.FindObjectsOfType<Canvas> ().Select (c => c.enabled));
+
+			Host.Scene (() => Object ("Hud").AddComponent<HudLogCanvas> ().RowPrefab = row.GetComponent<HudLogRow> ());
+			HudLogCanvas.Write ("one");
+			HudLogCanvas.Write ("two", 1f);
+			Host.Frames (1);
+			var rows = UnityEngine.Object.FindObjectsOfType<HudLogRow> ();
+			Assert.Equal (new[] { "one", "two" }, rows.Select (r => r.Text.text));
+			Assert.Equal (-30f, rows[1].transform.localPosition.y);
+			Assert.Equal (0.5f, rows[1].InitPanelAlpha);
+			Host.Run (1.5f);
+			Assert.Equal ("one", UnityEngine.Object.FindObjectOfType<HudLogRow> ().Text.text);
 		}
 	}
 }
