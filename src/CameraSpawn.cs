@@ -6,7 +6,7 @@ namespace Oblerio
 {
 	/// <summary>
 	/// Makes a camera rig from its prefab on Awake. The player's camera comes from the spawner that starts in the
-	/// scene; the pause menu keeps its own spawner inactive, so it is never the player's.
+	/// scene; the pause menu's own spawner starts when the menu opens, and it is never the player's.
 	/// </summary>
 	public class CameraSpawn : PrefabSpawner<PlayerCamera>
 	{
@@ -24,6 +24,8 @@ namespace Oblerio
 
 		void Start()
 		{
+			if (GetComponentInParent<PauseMenu>() != null)
+				return;
 			player_spawner = this;
 			var list = player_callbacks.ToArray();
 			player_callbacks.Clear();

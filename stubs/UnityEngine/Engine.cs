@@ -375,6 +375,7 @@ namespace UnityEngine
 			to_destroy.Clear ();
 			scenes.Clear ();
 			build_order.Clear ();
+			foreach (var asset in resources.Values) asset.destroyed = true;
 			resources.Clear ();
 			active_scene = "";
 			pending_scene = null;
@@ -485,7 +486,7 @@ namespace UnityEngine
 		public static readonly List<string> Errors = new List<string> ();
 		public static event Action<string> Logged;
 
-		/// Destroys every object and forgets scenes, resources, input and time; PlayerPrefs stay in their file.
+		/// Destroys every object and asset and forgets scenes, resources, input and time; PlayerPrefs stay in their file.
 		public static void Reset ()
 		{
 			Engine.Reset ();
