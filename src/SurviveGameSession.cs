@@ -35,9 +35,10 @@ namespace Oblerio
 
         protected override void OnPlayerDead(LocalPlayer player, int source_id)
         {
-            // Each death adds 5 to health and 10 to AmmoCount before the base handling runs.
+            // Each death adds 5 to the health and 10 to the ammo the player respawns with.
             health += 5;
             AmmoCount += 10;
+            player.Health.MaxHealth = health;
             base.OnPlayerDead(player, source_id);
         }
 
