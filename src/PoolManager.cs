@@ -44,6 +44,9 @@ namespace Oblerio
 				return;
 
 			item.gameObject.SetActive(false);
+			// An instance placed in the scene, not made by a pool, is only switched off.
+			if (item.PoolName == null)
+				return;
 			if (!pools.ContainsKey(item.PoolName))
 				pools.Add(item.PoolName, new Stack<PoolObject>());
 			pools[item.PoolName].Push(item);
