@@ -27,6 +27,7 @@ namespace Oblerio
 			Move = GetComponent<PlayerClientMove>();
 			Health = GetComponent<PlayerHealth>();
 			PlayerName = SystemInfo.deviceModel;
+			uid = new NetUid();
 
 			CameraSpawn.OnCameraSpawn(OnCameraSpawn);
 		}
@@ -35,6 +36,22 @@ namespace Oblerio
 		{
 			if (net.manager != null)
 				StartCoroutine(send_position());
+			if (net.peers != null)
+				net.peers.OnConnection += send_spawn;
+		}
+
+		/// <summary>
+		/// On a peer-to-peer network each new peer gets this body as PlayerSpawn: uid, start time, device, position.
+		/// </summary>
+		void send_spawn(NetworkManager peers, NetworkConnection cn)
+		{
+			var writer = new TpsNetworkWriter();
+			writer.Write(NetworkMessageType.PlayerSpawn);
+			writer.Write(uid);
+			writer.Write(peers.StartTime);
+			writer.Write(PlayerName);
+			writer.Write(transform.position);
+			peers.SendReliable(cn.ID, writer.AsArray());
 		}
 
 		/// <summary>

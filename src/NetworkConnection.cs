@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Oblerio {
 	/// <summary>
@@ -8,6 +9,14 @@ namespace Oblerio {
 		public NetworkSocket Socket;
 		public int Port;
 		public string Address;
+
+		// The peer-to-peer version (Oblerio.NetworkManager): the peer's device, start time and role, and what it owns.
+		public NetworkManager manager;
+		public string device;
+		public long start_time;
+		public bool is_server;
+		public bool is_client;
+		public List<NetworkObject> owned_objects = new List<NetworkObject> ();
 
 		public event Action <NetworkConnection, int, byte[]> OnReceive;
 
@@ -25,6 +34,31 @@ namespace Oblerio {
 
 		public void Disconnect () {
 			Socket.Disconnect (ID);
+		}
+
+		public void AddOwnedObject (NetworkObject obj) {
+			owned_objects.Add (obj);
+		}
+
+		public void RemoveOwnedObject (NetworkObject obj) {
+			owned_objects.Remove (obj);
+		}
+
+		/// <summary>
+		/// Tells the peer that it now is the server, or no longer is.
+		/// </summary>
+		public void ServerOn () {
+			send_to_peer (NetworkMessageType.ServerOn);
+		}
+
+		public void ServerOff () {
+			send_to_peer (NetworkMessageType.ServerOff);
+		}
+
+		void send_to_peer (NetworkMessageType type) {
+			var writer = new TpsNetworkWriter ();
+			writer.Write (type);
+			manager.SendReliable (ID, writer.AsArray ());
 		}
 
         /// <summary>

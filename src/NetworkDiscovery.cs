@@ -144,7 +144,7 @@ namespace Oblerio
 			}
 
 			// Fields are joined with ':', so the host name and level name must not contain ':'.
-			m_BroadcastData = "vrtps:" + Dns.GetHostName () + ":" + GetLocalIP () + ":" + NetworkManager.singleton.networkPort + ":" + level_name;
+			m_BroadcastData = "vrtps:" + Dns.GetHostName () + ":" + GetLocalIP () + ":" + UnityEngine.Networking.NetworkManager.singleton.networkPort + ":" + level_name;
 			Debug.Log ("BroadcastData: " + m_BroadcastData);
 
 			msgOutBuffer = StringToBytes (m_BroadcastData); // should fit ~ 1400 byte packet
@@ -252,16 +252,16 @@ namespace Oblerio
 				return;
 			}
 
-			if (NetworkManager.singleton != null) {
+			if (UnityEngine.Networking.NetworkManager.singleton != null) {
 				// Joins only while no client exists, so the first valid broadcast wins and later
 				// ones are ignored.
-				if (NetworkManager.singleton.client == null) {
+				if (UnityEngine.Networking.NetworkManager.singleton.client == null) {
 					// Found server are ready to handle next step
 
-					NetworkManager.singleton.networkAddress = tokens [1]; // Networks configuration
+					UnityEngine.Networking.NetworkManager.singleton.networkAddress = tokens [1]; // Networks configuration
 					// Throws FormatException if the port field is not a number.
-					NetworkManager.singleton.networkPort = Convert.ToInt32 (tokens [2]);
-					NetworkManager.singleton.StartClient ();
+					UnityEngine.Networking.NetworkManager.singleton.networkPort = Convert.ToInt32 (tokens [2]);
+					UnityEngine.Networking.NetworkManager.singleton.StartClient ();
 				}
 			}						
 		}

@@ -172,9 +172,9 @@ namespace Oblerio
             }
 
             NetworkConnection connection = new NetworkConnection();
-            connection.id = recConnectionId;
-            connection.ip = address;
-            connection.port = port;
+            connection.ID = recConnectionId;
+            connection.Address = address;
+            connection.Port = port;
             connection.manager = this;
 
             connections_by_id.Add(recConnectionId, connection);
@@ -193,7 +193,7 @@ namespace Oblerio
 
             NetworkConnection connection = connections_by_id[recConnectionId];
             connections_by_id.Remove(recConnectionId);
-            if (connections_by_ip.ContainsKey(connection.ip) && connections_by_ip[connection.ip].id == recConnectionId) connections_by_ip.Remove(connection.ip);
+            if (connections_by_ip.ContainsKey(connection.Address) && connections_by_ip[connection.Address].ID == recConnectionId) connections_by_ip.Remove(connection.Address);
             OnDisconnected(connection);
         }
 
@@ -235,8 +235,8 @@ namespace Oblerio
             NetworkConnection connection = connections_by_id[recConnectionId];
             TpsNetworkReader reader = new TpsNetworkReader(recBuffer);
 
-            int messageInt = reader.ReadInt32();
-            //взависимости от переданного в первых 4-х байтах типа сообщения зовём соответствующий обработчик.
+            int messageInt = reader.ReadByte();
+            //взависимости от переданного в первом байте типа сообщения зовём соответствующий обработчик.
             //...стандартные обработчики (Init, Deinit) уже прописаны.
             NetworkMessageType message_type = (NetworkMessageType)messageInt;
 
@@ -331,8 +331,8 @@ namespace Oblerio
                 server_connection = older_connection;
                 older_connection.is_server = true;
 
-                Debug.Log("Server: " + older_connection.ip);
-                LogUI.Write("Server: " + older_connection.ip + " " + older_connection.device);
+                Debug.Log("Server: " + older_connection.Address);
+                LogUI.Write("Server: " + older_connection.Address + " " + older_connection.device);
             }
             else
             {
@@ -347,12 +347,12 @@ namespace Oblerio
 
         public void AddNetworkObject(NetworkObject obj)
         {
-            if (!NetworkObjects.ContainsKey(obj.uid.Value)) NetworkObjects.Add(obj.uid.Value, obj);
+            if (!NetworkObjects.ContainsKey(obj.UID)) NetworkObjects.Add(obj.UID, obj);
         }
 
         public void RemoveNetworkObject(NetworkObject obj)
         {
-            if (NetworkObjects.ContainsKey(obj.uid.Value)) NetworkObjects.Remove(obj.uid.Value);
+            if (NetworkObjects.ContainsKey(obj.UID)) NetworkObjects.Remove(obj.UID);
         }
 
         private List<NetworkMessageType> ObjectMessageTypes = new List<NetworkMessageType>();

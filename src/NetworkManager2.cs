@@ -4,7 +4,7 @@ using UnityEngine.Networking;
 
 namespace Oblerio
 {
-	public class NetworkManager2 : NetworkManager
+	public class NetworkManager2 : UnityEngine.Networking.NetworkManager
 	{
 		[HideInInspector]
 		public bool isServer;
@@ -21,7 +21,7 @@ namespace Oblerio
 		void OnEnable ()
 		{
 			// A second manager destroys itself here, keeping the first as singleton.
-			if ((NetworkManager.singleton != null) && (NetworkManager.singleton != this)) {
+			if ((UnityEngine.Networking.NetworkManager.singleton != null) && (UnityEngine.Networking.NetworkManager.singleton != this)) {
 				// Allow single instance only
 				Destroy (gameObject);
 			}

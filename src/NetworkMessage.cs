@@ -29,6 +29,12 @@ namespace Oblerio
 		[HideInInspector]
 		public RoomManager manager;
 
+		/// <summary>
+		/// The peer-to-peer manager when the scene runs on one: it hands this object its messages and takes its sends.
+		/// </summary>
+		[HideInInspector]
+		public NetworkManager peers;
+
 		[HideInInspector]
 		public bool SkipAddNetworkObject;
 		
@@ -37,6 +43,7 @@ namespace Oblerio
 		void Awake()
 		{
 			manager = FindObjectOfType<RoomManager>();
+			peers = FindObjectOfType<NetworkManager>();
 		}
 		
 		void Start()
@@ -50,6 +57,11 @@ namespace Oblerio
 			// Dictionary.Add throws when a handler for the same message type is already
 			// registered.
 			MessageHandlers.Add(type, handler);
+			if (peers != null)
+			{
+				peers.AddNetworkObject(this);
+				peers.AddObjectMessageType(type);
+			}
 		}
 
 		#region Writers
@@ -64,7 +76,7 @@ namespace Oblerio
 		}
 
 		/// <summary>
-		/// Appends type and UID to whatever the shared writer already holds.
+		/// Rewinds the shared writer and starts a message: type byte, then UID.
 		/// </summary>
 		public NetworkWriter InitWriter(NetworkMessageType type)
 		{
@@ -138,12 +150,16 @@ namespace Oblerio
 			// Offline or disconnected sends are dropped silently.
 			if (manager != null && manager.Connection != null && manager.Connection.Server != null)
 				manager.Connection.Server.Send(manager.Connection.Socket.ReliableChannelID, data);
+			if (peers != null)
+				peers.SendReliable(data);
 		}
 
 		public void SendUnReliable(byte[] data)
 		{
 			if (manager != null && manager.Connection != null && manager.Connection.Server != null)
 				manager.Connection.Server.Send(manager.Connection.Socket.UnreliableChannelID, data);
+			if (peers != null)
+				peers.SendUnReliable(data);
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace Oblerio {
 		/// <summary>
 		/// Deserialize must read the fields in this same order, or every later value is misread.
 		/// </summary>
-		public void Serialize(TpsNetworkWriter writer) {
+		public void Serialize(NetworkWriter writer) {
 			writer.Write(uid);
 			writer.Write(score);
 			writer.Write(update);

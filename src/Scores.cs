@@ -85,7 +85,7 @@ namespace Oblerio
 
             HudLogCanvas.Write("SCORE: " + score.score + "/" + ScoreLimit, 4f);
 
-            TpsNetworkWriter writer = net.InitWriter(NetworkMessageType.ScoresUpdate);
+            var writer = net.InitWriter(NetworkMessageType.ScoresUpdate);
             score.Serialize(writer);
             net.SendReliable(writer.AsArray());
 
@@ -104,7 +104,7 @@ namespace Oblerio
 
         void OnConnection(NetworkManager manager, NetworkConnection connection)
         {
-            TpsNetworkWriter writer = net.InitWriter(NetworkMessageType.ScoresInit);
+            var writer = net.InitWriter(NetworkMessageType.ScoresInit);
             scores.Serialize(writer);
             net.SendReliable(writer.AsArray());
         }
@@ -198,7 +198,7 @@ namespace Oblerio
             }
         }
 
-        public void Serialize(TpsNetworkWriter writer)
+        public void Serialize(UnityEngine.Networking.NetworkWriter writer)
         {
             writer.Write(this.Count);
             foreach (var item in this)

@@ -87,13 +87,13 @@ namespace Oblerio
 
         protected override void OnDisconnected(NetworkConnection cn)
         {
-            Debug.Log("OnDisconnected: " + cn.ip);
-            LogUI.Write("Disconnect: " + cn.ip + " " + cn.device + (cn.is_server ? "(server)" : string.Empty));
+            Debug.Log("OnDisconnected: " + cn.Address);
+            LogUI.Write("Disconnect: " + cn.Address + " " + cn.device + (cn.is_server ? "(server)" : string.Empty));
 
-            if (!RemotePlayers.ContainsKey(cn.id)) return;
+            if (!RemotePlayers.ContainsKey(cn.ID)) return;
 
-            RemotePlayer remote = RemotePlayers[cn.id];
-            RemotePlayers.Remove(cn.id);
+            RemotePlayer remote = RemotePlayers[cn.ID];
+            RemotePlayers.Remove(cn.ID);
             Destroy(remote.gameObject);
 
             if (cn.is_server)
@@ -121,13 +121,13 @@ namespace Oblerio
             remote_player.Connection = cn;
             remote_player.uid = uid;
 
-            cn.AddOwnedObject(remote_player);
+            cn.AddOwnedObject(remote_player.net);
 
-            RemotePlayers.Add(cn.id, remote_player);
+            RemotePlayers.Add(cn.ID, remote_player);
 
             if (OnPlayerConnected != null) OnPlayerConnected(remote_player);
 
-            Debug.Log("OnPlayerSpawn: " + cn.ip + " " + cn.device + (cn.is_server ? " (server) " : " (client) ") + " uid:" + uid.Value + " start_time:" + cn.start_time + " " + StartTime + " " + (cn.start_time < StartTime));
+            Debug.Log("OnPlayerSpawn: " + cn.Address + " " + cn.device + (cn.is_server ? " (server) " : " (client) ") + " uid:" + uid.Value + " start_time:" + cn.start_time + " " + StartTime + " " + (cn.start_time < StartTime));
             HudLogCanvas.Write("Connected: " + cn.device);
 
             SelectNewServer();

@@ -20,7 +20,7 @@ namespace Oblerio
         public void Write(NetworkMessageType type)   //пишем тип сообщения 
         {
             SeekZero(); //ставим указатель в начало пакета
-            Write((int)type); //пишем int значение
+            Write((byte)type); //пишем байт
         }
         public void Write(NetUid uid)  //пишем NetUid в сообщение
         {

@@ -496,6 +496,9 @@ namespace UnityEngine
 			IsMobilePlatform = true;
 			IsEditor = false;
 			UnityEngine.Networking.NetworkTransport.Shutdown ();
+			UnityEngine.Networking.NetworkManager.server_active = false;
+			UnityEngine.Networking.NetworkClient.active = false;
+			UnityEngine.Networking.Match.NetworkMatch.matches.Clear ();
 			Errors.Clear ();
 		}
 

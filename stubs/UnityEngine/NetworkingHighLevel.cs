@@ -1,6 +1,7 @@
 // Engine stand-in: the high-level networking API as a plain single-process host. The running NetworkManager is
 // server and client at once; commands and client RPCs are plain calls that run in place.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine.Networking
 {
@@ -135,4 +136,33 @@ namespace UnityEngine.Networking.Match
 		public int currentSize;
 		public int maxSize;
 	}
+
+	/// The matchmaker as a plain in-memory list of this process's matches; it answers at once.
+	public class NetworkMatch : MonoBehaviour
+	{
+		internal static readonly List<MatchDesc> matches = new List<MatchDesc> ();
+
+		public void CreateMatch (string matchName, Action<MatchDesc> callback)
+		{
+			var match = new MatchDesc { networkId = matches.Count + 1, name = matchName, currentSize = 1 };
+			matches.Add (match);
+			callback (match);
+		}
+
+		public void ListMatches (Action<List<MatchDesc>> callback) { callback (new List<MatchDesc> (matches)); }
+
+		/// Answers null when there is no such match.
+		public void JoinMatch (long networkId, Action<MatchDesc> callback)
+		{
+			var match = matches.Find (m => m.networkId == networkId);
+			if (match != null) match.currentSize++;
+			callback (match);
+		}
+	}
+}
+
+namespace UnityEngine.Networking.NetworkSystem
+{
+	/// ScoreItem.cs imports this namespace and uses nothing from it.
+	static class Imported { }
 }
