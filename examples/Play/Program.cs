@@ -35,7 +35,6 @@ static class Program
 	static int Main (string[] args)
 	{
 		Host.Reset ();
-		Host.Logged += line => { if (line.StartsWith ("Analytics") || line.StartsWith ("Error")) Console.WriteLine ("   log: " + line); };
 		Host.Resource ("HardcodeMixer", new AudioMixer ());
 		foreach (var name in Enum.GetNames (typeof (EnemyType)))
 			Host.Prefab (name, go => {
@@ -131,7 +130,7 @@ static class Program
 		mission.OnGazeTrigger ();
 		Host.Run (1f);
 		if (Game.ActiveScene != args[0]) {
-			Print ("Still in " + Game.ActiveScene + ": " + args[0] + " did not open");
+			Console.WriteLine ("== " + args[0] + " did not open; still in " + Game.ActiveScene);
 			return 0;
 		}
 		Host.SetButton ("Shoot", true);
