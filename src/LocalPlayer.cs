@@ -35,7 +35,10 @@ namespace Oblerio
 		void Start()
 		{
 			if (net.manager != null)
+			{
 				StartCoroutine(send_position());
+				net.AddMessageHandler(NetworkMessageType.ApplyHit, OnApplyHit);
+			}
 			if (net.peers != null)
 				net.peers.OnConnection += send_spawn;
 		}
@@ -69,6 +72,14 @@ namespace Oblerio
 				writer.Write(Move != null && Move.IsGrounded);
 				net.SendUnReliable(writer.AsArray());
 			}
+		}
+
+		/// <summary>
+		/// A hit that another player's copy of this body took, in the layout RemotePlayer sends it.
+		/// </summary>
+		void OnApplyHit(PlayerInfo pi, NetworkMessageType type, UnityEngine.Networking.NetworkReader reader)
+		{
+			Health.ApplyHit(reader.ReadInt32(), (HitSourceType)reader.ReadInt32(), reader.ReadVector3(), reader.ReadVector3(), reader.ReadVector3(), reader.ReadInt32());
 		}
 
 		void OnCameraSpawn(PlayerCamera cam)

@@ -106,6 +106,7 @@ namespace Oblerio.Tests
 			var body = Host.Prefab ("LocalBody", go => {
 				go.AddComponent<NetworkObject> ();
 				go.AddComponent<TeamPlayer> ().BodyRenders = Parts<Renderer> (go, 1);
+				go.AddComponent<PlayerHealth> ();
 				go.AddComponent<LocalPlayer> ();
 			});
 			var weapons = Host.Prefab ("Weapons", go => {
@@ -247,6 +248,9 @@ namespace Oblerio.Tests
 			Assert.False (remote.GetComponent<RemotePlayer> ().ApplyHit (0, HitSourceType.PlayerShoot, Vector3.zero, Vector3.forward, Vector3.one, 1));
 			Assert.True (remote.GetComponent<PlayerHitMarker> ().Marker.activeSelf);
 			Assert.Equal (id, PeerRead (NetworkMessageType.ApplyHit).ReadInt32 ());
+			// The peer's copy of the game's body took a hit: the game's body takes it.
+			PeerSend (NetworkMessageType.ApplyHit, client.ClientID, 0, (int)HitSourceType.PlayerShoot, Vector3.zero, Vector3.forward, Vector3.one, 3);
+			Until (() => players.LocalPlayer.Health.Health == 7);
 			PeerSend (NetworkMessageType.PlayerRespawn, id, new Vector3 (0f, 0f, 9f));
 			Until (() => remote.transform.position.Equals (new Vector3 (0f, 0f, 9f)));
 
