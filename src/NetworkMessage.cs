@@ -141,8 +141,7 @@ namespace Oblerio
 		public void SendReliable(NetworkWriter writer)
 		{
 			// maybe it's destroyed offline
-			if (manager != null && manager.Connection != null && manager.Connection.Server != null)
-				manager.Connection.Server.Send(manager.Connection.Socket.ReliableChannelID, writer.ToArray());
+			SendReliable(writer.ToArray());
 		}
 
 		public void SendReliable(byte[] data)
