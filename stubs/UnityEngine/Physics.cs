@@ -219,12 +219,13 @@ namespace UnityEngine
 		{
 			foreach (var body in Object.FindObjectsOfType<Rigidbody> ()) body.integrate (dt);
 			var all = colliders (all_layers).ToArray ();
+			var moving = all.Select (c => c.attachedRigidbody != null).ToArray ();
 			var now = new HashSet<(Collider, Collider)> ();
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++) {
 					var a = all[i];
 					var b = all[j];
-					if (a.transform.root == b.transform.root || (a.attachedRigidbody == null && b.attachedRigidbody == null) || !overlap (a, b))
+					if (a.transform.root == b.transform.root || !(moving[i] || moving[j]) || !overlap (a, b))
 						continue;
 					now.Add ((a, b));
 					if (touching.Contains ((a, b))) continue;
