@@ -29,8 +29,8 @@ namespace Oblerio
         public event Action<Survive02EnemyWave> OnComplete;
 
         /// <summary>
-        /// Sum of every Add* count, including MissileTypes, even though spawn_wave spawns none of
-        /// them.
+        /// Sum of every Add* count but the turrets past the fourth, including MissileTypes, even
+        /// though spawn_wave spawns none of them.
         /// </summary>
         private int count_to_kill;
 
@@ -61,7 +61,11 @@ namespace Oblerio
 
         public Survive02EnemyWave AddTurret(string type, int count)
         {
-            count_to_kill += count;
+            // Only the first 4 turrets are placed, so only they count to kill.
+            var placed = 0;
+            foreach (var turret in TurretTypes)
+                placed += turret.Count;
+            count_to_kill += Mathf.Max(0, Mathf.Min(count, 4 - placed));
             TurretTypes.Add(new EnemyDesc() { Type = type, Count = count });
             return this;
         }

@@ -13,9 +13,9 @@ namespace Oblerio
 
         private Text text;
         /// <summary>
-        /// Starts at 1 and NextWave runs before the first wave, so the first wave shows as 02.
+        /// Starts at 0 and NextWave runs before the first wave, so the first wave shows as 01.
         /// </summary>
-        public int Wave = 1;
+        public int Wave = 0;
         public int Score;
 
         public ParticleSystem WaveChangeFX;

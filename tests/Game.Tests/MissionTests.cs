@@ -244,7 +244,7 @@ namespace Oblerio.Tests
 				Host.Run (0.5f);
 				KillAll ();
 			}
-			Assert.Equal (9, counter.Wave);
+			Assert.Equal (8, counter.Wave);
 			Assert.Equal (1, session.LivesCount);
 			Assert.Equal (11, session.player.Health.Health);
 
@@ -253,11 +253,26 @@ namespace Oblerio.Tests
 			Assert.Equal (0f, Time.timeScale);
 			Assert.True (results.Canvas.enabled);
 			Assert.True (results.GameOverText.enabled);
-			Assert.StartsWith ("Waves - 08\nScore - 22\nTime - 00:", results.ResultText.text);
+			Assert.StartsWith ("Waves - 07\nScore - 22\nTime - 00:", results.ResultText.text);
 			Host.SetButton ("Click", true);
 			Host.Run (1.1f);
 			Assert.Equal ("Over", Game.ActiveScene);
 			Assert.Equal (1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void Survive2WaveAskingForMoreTurretsThanPointsCompletesOnceThePlacedOnesAreKilled ()
+		{
+			Placeholders ();
+			var session = survive2 (BodyPrefab (), out _);
+			session.AmmoSpawner.enabled = false;
+			new Survive02EnemyWave (session).AddTurret ("Enemy07", 6).SpawnWave (3);
+			Host.Run (7f);
+			Assert.Equal (4, Count ("Enemy07"));
+			KillAll ();
+			Host.Frames (1);
+			// The wave completed: the session moved on to its next wave.
+			Assert.Equal (1, UnityEngine.Object.FindObjectOfType<Survive02ScoreCounter> ().Wave);
 		}
 
 		[Fact]
@@ -270,7 +285,7 @@ namespace Oblerio.Tests
 			session.Complete ();
 			Host.Run (5.1f);
 			Assert.True (results.CompleteText.enabled);
-			Assert.StartsWith ("Waves - 02\nScore - 00\nTime - 00:0", results.ResultText.text);
+			Assert.StartsWith ("Waves - 01\nScore - 00\nTime - 00:0", results.ResultText.text);
 			Assert.Equal ("00:0", MissionTimer.GetLevelTimeString ("Survive02", "").Substring (0, 4));
 			Host.SetButton ("Click", true);
 			Host.Run (1.1f);
