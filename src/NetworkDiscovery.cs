@@ -227,9 +227,7 @@ namespace Oblerio
 					int senderPort;
 					NetworkTransport.GetBroadcastConnectionInfo (hostId, out senderAddr, out senderPort, out error);
 
-					// The whole buffer is decoded, not only receivedSize bytes, so leftover bytes
-					// from a longer earlier message stay in the string.
-					OnReceivedBroadcast (senderAddr, senderPort, BytesToString (msgInBuffer));
+					OnReceivedBroadcast (senderAddr, senderPort, BytesToString (new ArraySegment<byte> (msgInBuffer, 0, receivedSize).ToArray ()));
 				}
 			} while (networkEvent != NetworkEventType.Nothing);
 		}

@@ -169,6 +169,11 @@ namespace Oblerio.Tests
 			client.isClient = true;
 			client.Initialize ();
 			byte error;
+			// A longer broadcast first, on the same port and key: its tail must not stick to the next one.
+			var longer = Encoding.Unicode.GetBytes ("vrtps:127.0.0.83:7777:Lobby:Lobby:0");
+			NetworkTransport.StartBroadcastDiscovery (other_game, 47777, 1000, 1, 1, longer, longer.Length, 1000, out error);
+			Run (() => heard.Any (line => line.Contains ("] vrtps:127.0.0.83:7777")));
+			NetworkTransport.StopBroadcastDiscovery ();
 			var announce = Encoding.Unicode.GetBytes ("NetworkManager:127.0.0.83:7778");
 			NetworkTransport.StartBroadcastDiscovery (other_game, 47777, 1000, 1, 1, announce, announce.Length, 1000, out error);
 			Run (() => manager.client != null);
