@@ -61,18 +61,19 @@ public class MultiplayerGameSession : GameSession {
 	/// </summary>
 	protected virtual void OnWinMessage (PlayerInfo pi, NetworkMessageType type, NetworkReader reader) {
 		StartCoroutine (Reboot ());
-		// OnMatchResult is invoked without a null check, so a listener must be subscribed before a
-		// result arrives.
-		OnMatchResult("YOU WIN!!!", true);
+		if (OnMatchResult != null)
+			OnMatchResult("YOU WIN!!!", true);
 	}
 
 	protected virtual void OnFailMessage (PlayerInfo pi, NetworkMessageType type, NetworkReader reader) {
 		StartCoroutine (Reboot ());
-		OnMatchResult("YOU FAIL", false);
+		if (OnMatchResult != null)
+			OnMatchResult("YOU FAIL", false);
 	}
 
 	protected virtual void OnMatchResultExec(string msg, bool win ) {
-		OnMatchResult(msg, win );
+		if (OnMatchResult != null)
+			OnMatchResult(msg, win );
 	}
 
 	protected virtual void OnLoadScene (PlayerInfo pi, NetworkMessageType type, NetworkReader reader) {

@@ -36,14 +36,13 @@ namespace Oblerio.Tests
 			});
 		}
 
-		[Fact]
-		public void MultiplayerWinRebootsTheRoundAndReportsTheResult ()
+		/// The match scene, joined to room 3 as client 7.
+		CaptureTheFlagGameSession arena (out MatchCanvas canvas)
 		{
-			Host.IsMobilePlatform = false;
 			Placeholders ();
 			var body = BodyPrefab ();
 			CaptureTheFlagGameSession session = null;
-			MatchCanvas canvas = null;
+			MatchCanvas match = null;
 			Host.AddScene ("Arena", () => {
 				var client = Object ("Client").AddComponent<ClientConnection> ();
 				client.enabled = false;
@@ -53,15 +52,24 @@ namespace Oblerio.Tests
 				session = go.AddComponent<CaptureTheFlagGameSession> ();
 				session.RebootTimeout = 2f;
 				Object ("Respawn").AddComponent<RespawnSequence> ();
-				canvas = Object ("Match").AddComponent<MatchCanvas> ();
-				canvas.TimeText = Object ("Time", canvas.transform).AddComponent<Text> ();
-				canvas.RedText = Object ("Red", canvas.transform).AddComponent<Text> ();
-				canvas.BlueText = Object ("Blue", canvas.transform).AddComponent<Text> ();
+				match = Object ("Match").AddComponent<MatchCanvas> ();
+				match.TimeText = Object ("Time", match.transform).AddComponent<Text> ();
+				match.RedText = Object ("Red", match.transform).AddComponent<Text> ();
+				match.BlueText = Object ("Blue", match.transform).AddComponent<Text> ();
 			});
 			Host.LoadScene ("Arena");
 			UnityEngine.Object.FindObjectOfType<RoomManager> ().Connection = UnityEngine.Object.FindObjectOfType<ClientConnection> ();
 			Host.Frames (2);
 			Deliver (session.net, NetworkMessageType.JoinRoom, w => w.Write (3));
+			canvas = match;
+			return session;
+		}
+
+		[Fact]
+		public void MultiplayerWinRebootsTheRoundAndReportsTheResult ()
+		{
+			Host.IsMobilePlatform = false;
+			var session = arena (out var canvas);
 			remote (2, new Vector3 (5f, 0f, 0f));
 			remote (4, new Vector3 (-5f, 0f, 0f));
 			var local = session.player;
@@ -96,6 +104,20 @@ namespace Oblerio.Tests
 			Host.Frames (1);
 			Assert.True (local == null);
 			Assert.Equal ("Arena", Game.ActiveScene);
+		}
+
+		[Fact]
+		public void OnAMobileHeadsetAWinAndAFailRebootWithNoListener ()
+		{
+			var session = arena (out _);
+			var local = session.player;
+			foreach (var result in new[] { NetworkMessageType.GameSessionWin, NetworkMessageType.GameSessionFail }) {
+				Deliver (session.net, result);
+				Assert.False (local.Shoot.enabled);
+				Host.Run (2.3f);
+				Assert.True (local.Shoot.enabled);
+			}
+			Assert.Empty (Host.Errors);
 		}
 
 		[Fact]
