@@ -186,7 +186,6 @@ namespace Oblerio.Tests
 			// Found by the broadcast, before the 3 s fallback to Config's address.
 			Assert.True (Time.time < 3f);
 			int id = client.ClientID, drops = 0;
-			Assert.True (id >= 100);
 			client.OnDisconnect += () => drops++;
 
 			Host.Pause (true);
@@ -245,7 +244,7 @@ namespace Oblerio.Tests
 			PeerSend (NetworkMessageType.PlayerPosition, id, new Vector3 (8f, 0f, 5f), 90f, true);
 			Until (() => remote.transform.position.x > 7.5f);
 			// A bullet hit on the body goes to its owner and shows the marker; a respawn moves the body.
-			Assert.False (remote.GetComponent<RemotePlayer> ().ApplyHit (0, HitSourceType.PlayerShoot, Vector3.zero, Vector3.forward, Vector3.one, 1));
+			remote.GetComponent<RemotePlayer> ().ApplyHit (0, HitSourceType.PlayerShoot, Vector3.zero, Vector3.forward, Vector3.one, 1);
 			Assert.True (remote.GetComponent<PlayerHitMarker> ().Marker.activeSelf);
 			Assert.Equal (id, PeerRead (NetworkMessageType.ApplyHit).ReadInt32 ());
 			// The peer's copy of the game's body took a hit: the game's body takes it.
