@@ -481,7 +481,6 @@ namespace UnityEngine
 		public static float FrameTime = 1f / 60f;
 		public static RuntimePlatform Platform = RuntimePlatform.Android;
 		public static bool IsMobilePlatform = true;
-		public static bool IsEditor = false;
 		/// Every error the scripts logged or threw since the last Reset.
 		public static readonly List<string> Errors = new List<string> ();
 		public static event Action<string> Logged;
@@ -495,7 +494,6 @@ namespace UnityEngine
 			FrameTime = 1f / 60f;
 			Platform = RuntimePlatform.Android;
 			IsMobilePlatform = true;
-			IsEditor = false;
 			UnityEngine.Networking.NetworkTransport.Shutdown ();
 			UnityEngine.Networking.NetworkManager.server_active = false;
 			UnityEngine.Networking.NetworkClient.active = false;

@@ -244,8 +244,6 @@ namespace UnityEngine {
 		public static float Atan2(float y, float x) => MathF.Atan2(y, x);
 		public static float Asin(float f) => MathF.Asin(f);
 		public static float Acos(float f) => MathF.Acos(f);
-		public static bool Approximately(float a, float b) =>
-			MathF.Abs(b - a) <= MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1e-6f);
 	}
 
 	public static class Random {
@@ -269,12 +267,7 @@ namespace UnityEngine {
 		public static Color white => new Color(1f, 1f, 1f);
 		public static Color black => new Color(0f, 0f, 0f);
 		public static Color red => new Color(1f, 0f, 0f);
-		public static Color green => new Color(0f, 1f, 0f);
-		public static Color blue => new Color(0f, 0f, 1f);
 		public static Color cyan => new Color(0f, 1f, 1f);
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-		public static Color yellow => new Color(1f, 1f, 0f);
 
 		public override string ToString() =>
 			string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);

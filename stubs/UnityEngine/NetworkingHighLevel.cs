@@ -134,7 +134,6 @@ namespace UnityEngine.Networking.Match
 		public long networkId;
 		public string name;
 		public int currentSize;
-		public int maxSize;
 	}
 
 	/// The matchmaker as a plain in-memory list of this process's matches; it answers at once.

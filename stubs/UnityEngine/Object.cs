@@ -207,8 +207,6 @@ namespace UnityEngine
 				Engine.Refresh (gameObject, false);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return enabled_ && gameObject.activeInHierarchy; } }
 	}
 
 	/// Scripts derive from it; the engine calls their messages by name (see Engine).

@@ -69,14 +69,6 @@ namespace UnityEngine
 		internal override Vector3 local_center { get { return center; } }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		internal override Vector3 half_size { get { return new Vector3 (radius, radius, radius); } }
-		internal override Vector3 local_center { get { return center; } }
-	}
-
 	/// Upright (Y axis) capsule.
 	public class CapsuleCollider : Collider
 	{

@@ -58,7 +58,6 @@ namespace UnityEngine
 		}
 
 		public static float GetAxis (string axisName) { return axes.TryGetValue (axisName, out var v) ? v : 0f; }
-		public static bool GetKey (KeyCode key) { return held.Contains (key.ToString ()); }
 		public static bool GetKeyDown (KeyCode key) { return down.Contains (key.ToString ()); }
 		public static bool GetButton (string buttonName) { return held.Contains ("button:" + buttonName); }
 		public static bool GetButtonDown (string buttonName) { return down.Contains ("button:" + buttonName); }
@@ -68,7 +67,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static bool isEditor { get { return Host.IsEditor; } }
+		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return Host.IsMobilePlatform; } }
 		public static RuntimePlatform platform { get { return Host.Platform; } }
 		public static int loadedLevel { get { return Engine.build_order.IndexOf (Engine.active_scene); } }
@@ -144,7 +143,6 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static Object Load (string path) { return Engine.resources.TryGetValue (path, out var o) ? o : null; }
-		public static T Load<T> (string path) where T : Object { return Load (path) as T; }
 	}
 
 	public static class GUILayout

@@ -26,19 +26,11 @@ namespace UnityEngine.Networking
 
 		public bool ReadBoolean() { return Take(1)[0] != 0; }
 		public byte ReadByte() { return Take(1)[0]; }
-		public short ReadInt16() { return BinaryPrimitives.ReadInt16LittleEndian(Take(2)); }
 		public int ReadInt32() { return BinaryPrimitives.ReadInt32LittleEndian(Take(4)); }
 		public long ReadInt64() { return BinaryPrimitives.ReadInt64LittleEndian(Take(8)); }
 		public float ReadSingle() { return BinaryPrimitives.ReadSingleLittleEndian(Take(4)); }
 		public string ReadString() { return Encoding.UTF8.GetString(Take(ReadInt32())); }
 
-		public Vector2 ReadVector2() { var v = new Vector2(); v.x = ReadSingle(); v.y = ReadSingle(); return v; }
 		public Vector3 ReadVector3() { var v = new Vector3(); v.x = ReadSingle(); v.y = ReadSingle(); v.z = ReadSingle(); return v; }
-		public Quaternion ReadQuaternion()
-		{
-			var q = new Quaternion();
-			q.x = ReadSingle(); q.y = ReadSingle(); q.z = ReadSingle(); q.w = ReadSingle();
-			return q;
-		}
 	}
 }
