@@ -90,7 +90,10 @@ public class ClientConnection : MonoBehaviour {
 
 		IsConnecting = true;
 		IsConnected = false;
-		Socket.Connect(Config.ServerIP, Config.ServerPort);
+		// A connect that fails at once leaves the client free for the next attempt.
+		if (Socket.Connect(Config.ServerIP, Config.ServerPort) != 0) {
+			IsConnecting = false;
+		}
 		Debug.Log("Connect: " + Config.ServerIP + ":" + Config.ServerPort);
 	}
 
@@ -101,7 +104,9 @@ public class ClientConnection : MonoBehaviour {
 
 		IsConnecting = true;
 		IsConnected = false;
-		Socket.Connect(address, port);
+		if (Socket.Connect(address, port) != 0) {
+			IsConnecting = false;
+		}
 		Debug.Log("Connect: " + address + ":" + port);
 	}
 

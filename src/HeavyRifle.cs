@@ -45,7 +45,6 @@ namespace Oblerio
             this.Particles.transform.position = pos1;
             this.Particles.transform.rotation = Quaternion.LookRotation(pos2 - pos1);
             this.Particles.Play();
-            this.PlaySound(this.ShootSounds);
 
             // i grows by 1.5 times the frame time, so the fade lasts about 0.67 s, about 40 frames
             // at 60 fps.

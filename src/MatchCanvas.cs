@@ -77,7 +77,8 @@ public class MatchCanvas : MonoBehaviour {
 	}
 
 	void OnMatchResult (string message, bool win) {
-		StopCoroutine (time_coroutine);
+		if (time_coroutine != null)
+			StopCoroutine (time_coroutine);
 		time_coroutine = null;
 
 		Invoke ("ResetText", 1);

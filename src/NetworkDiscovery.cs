@@ -121,6 +121,7 @@ namespace Oblerio
 
 			byte error; // Listens and redirects
 			NetworkTransport.SetBroadcastCredentials (hostId, m_BroadcastKey, m_BroadcastVersion, m_BroadcastSubVersion, out error);
+			msgInBuffer = new byte[kMaxBroadcastMsgSize];
 
 			// Works like BroadcastRaw but no broadcast should be used if you just want to receive broadcast
 			running = true;
@@ -152,6 +153,8 @@ namespace Oblerio
 			// Rebroadcasts every 5000 ms until stopped.
 			if (!NetworkTransport.StartBroadcastDiscovery (hostId, m_BroadcastPort, m_BroadcastKey, m_BroadcastVersion, m_BroadcastSubVersion, msgOutBuffer, msgOutBuffer.Length, 5000, out error)) {
 				Debug.LogError ("NetworkDiscovery StartBroadcast failed err: " + error);
+				NetworkTransport.RemoveHost (hostId);
+				hostId = -1;
 				return false;
 			}
 
@@ -238,8 +241,11 @@ namespace Oblerio
 
 			// process message
 			string[] tokens = data.Split (':');
-			// Accepts only three fields "NetworkManager:address:port"; the five-field "vrtps:"
-			// message built by StartAsServer is rejected here.
+			// The "vrtps:host:address:port:level" message built by StartAsServer carries the same
+			// address and port as "NetworkManager:address:port".
+			if (tokens.Length == 5 && tokens [0] == "vrtps") {
+				tokens = new string[] { "NetworkManager", tokens [2], tokens [3] };
+			}
 			if (tokens.Length != 3) {
 				// Expected network configuration; Compatible versions; packet without network manager?
 				return;

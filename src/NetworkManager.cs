@@ -130,7 +130,7 @@ namespace Oblerio
 
             byte error;
             bool succeed = NetworkTransport.StartBroadcastDiscovery(socketId, socketPort, key, network_version, 3, data, data.Length, timeout, out error);
-            broadcasting = true;
+            broadcasting = succeed;
             return error;
         }
 
@@ -232,6 +232,7 @@ namespace Oblerio
         //обработчик сетевых сообщений типа NetworkEventType.DataEvent
         protected virtual void OnDataEvent(int recConnectionId, int recChannelId, byte[] recBuffer, int bufferSize, int dataSize, byte error)
         {
+            if (!connections_by_id.ContainsKey(recConnectionId)) return;
             NetworkConnection connection = connections_by_id[recConnectionId];
             TpsNetworkReader reader = new TpsNetworkReader(recBuffer);
 

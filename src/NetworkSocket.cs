@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.Types;
@@ -93,12 +94,13 @@ namespace Oblerio {
 			return error;
 		}
 
-		public void Connect (string ip, int port) {
+		public byte Connect (string ip, int port) {
 			byte error;
 			NetworkTransport.Connect (SocketID, ip, port, 0, out error);
 			if (error != 0) {
 				Debug.LogError ("Connect Error: " + error);
 			}
+			return error;
 		}
 
 		public void Shutdown () {
@@ -166,7 +168,7 @@ namespace Oblerio {
 
 				NetworkTransport.GetBroadcastConnectionInfo (SocketID, out senderAddr, out senderPort, out err);
 				NetworkTransport.GetBroadcastConnectionMessage (SocketID, broadcast_message_buffer, broadcast_message_size, out size, out err);
-				OnBroadcastEvent (senderAddr, senderPort, broadcast_message_buffer);
+				OnBroadcastEvent (senderAddr, senderPort, new ArraySegment<byte> (broadcast_message_buffer, 0, size).ToArray ());
 			}
 		}
 
@@ -174,9 +176,8 @@ namespace Oblerio {
 			if (OnBroadcast != null) {
 				OnBroadcast (senderAddr, senderPort, data);
 			}
-			// Connects on every broadcast received, so repeated broadcasts from one host lead to
-			// repeated Connect calls.
-			if (Broadcast.AutoconnectToBroadcaster) {
+			// A host broadcasts at every interval, so only a host not yet connected is connected to.
+			if (Broadcast.AutoconnectToBroadcaster && !Connections.Values.Any (connection => connection.Address == senderAddr)) {
 				Debug.Log ("Connect to Broadcaster: " + senderAddr + ":" + senderPort);
 				Connect (senderAddr, senderPort);
 			}

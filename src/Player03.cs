@@ -27,7 +27,7 @@ namespace Oblerio
 			// Speed is the squared length, so it stays between 0 and 1.
 			anim.SetFloat ("speed", moveInputDirection.sqrMagnitude);
 
-			Vector3 moveDirection = transform.TransformVector (moveInputDirection);
+			Vector3 moveDirection = CameraDirection.TransformVector (moveInputDirection);
 
 			// поворот в направлении движения
 			if (moveDirection.sqrMagnitude > 0f)

@@ -32,7 +32,7 @@ namespace Oblerio
         [SerializeField] float LandAnimationScale = 0.6f;
         [SerializeField] float LandAnimationSpeed = 2f;
         [SerializeField] float was_grounded_time_limit = 5f;
-        float was_grounded_time;
+        float was_grounded_time = float.NegativeInfinity;
         private PlayerInputAction jump_action;
         private PlayerInputAction run_action;
         private Player root;
@@ -195,17 +195,19 @@ namespace Oblerio
             movement = Vector3.ProjectOnPlane(movement, ground_normal);
 
             // Jumping is allowed until was_grounded_time_limit seconds after the last grounded
-            // step, which gives the grace period after leaving ground.
+            // step, which gives the grace period after leaving ground; a jump uses it up.
             if (input.jump && Time.time - was_grounded_time < was_grounded_time_limit)
             {
                 jump_power = JumpSpeed;
                 movement += Vector3.up * jump_power;
+                was_grounded_time = float.NegativeInfinity;
                 StartCoroutine(jumping());
             }
 
             if (IsGrounded)
             {
-                was_grounded_time = Time.time;
+                if (!input.jump)
+                    was_grounded_time = Time.time;
                 if (input.run)
                 {
                     movement *= RunSpeed;

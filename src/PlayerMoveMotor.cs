@@ -59,7 +59,8 @@ namespace Oblerio
         {
             grount_check();
             update_rigidbody();
-            update_remote();
+            if (isLocalPlayer)
+                update_remote();
         }
 
         void grount_check()
@@ -83,6 +84,9 @@ namespace Oblerio
 
         void update_rigidbody()
         {
+            if (input == null)
+                return;
+
             var angle = Vector3.Angle(input.forward, Vector3.down);
             var forward = input.forward;
             if (angle < 10)

@@ -20,7 +20,7 @@ namespace Oblerio
         {
             trans = Rigidbody.transform;
 
-            if(!isLocalPlayer)
+            if(!(isLocalPlayer || isServer))
             {
                 Rigidbody.useGravity = false;
                 Rigidbody.isKinematic = true;
@@ -54,7 +54,7 @@ namespace Oblerio
 
         private void Update()
         {
-            if(isLocalPlayer)
+            if(isLocalPlayer || isServer)
             {
                 return;
             }

@@ -62,6 +62,10 @@ public class RoomManager : MonoBehaviour {
 	/// Unsubscribes so the destroyed room stops receiving connection events.
 	/// </summary>
 	void OnDestroy () {
+		// The connection is set only once the client manager has spawned.
+		if (Connection == null) {
+			return;
+		}
 		Connection.OnConnect -= Connection_OnConnect;
 		Connection.OnReceive -= Conection_OnReceive;
 		Connection.OnDisconnect -= Conection_OnDisconnect;

@@ -97,8 +97,8 @@ namespace Oblerio
             else 
             {
                 AnalyticsApi.LogEvent(gameObject.name, "deathmatch.win");
-                scores.Reset();
                 if (OnWinner != null) OnWinner(this, score);
+                scores.Reset();
             }
         }
 
@@ -143,8 +143,8 @@ namespace Oblerio
             else
             {
                 AnalyticsApi.LogEvent(gameObject.name, "deathmatch.fail");
-                scores.Reset();
                 if (OnWinner != null) OnWinner(this, remote_score);
+                scores.Reset();
             }
         }
     }

@@ -76,10 +76,11 @@ public class ServerConnection : MonoBehaviour {
 		connecting = true;
 
 		byte error;
-		// An error from NetworkTransport.Connect is logged but leaves connecting true.
+		// A connect that fails at once is logged and clears connecting, so a later attempt can run.
 		NetworkTransport.Connect(socketId, ip, port, 0, out error);
 		if (error != 0) {
 			Debug.LogError ("Connect Error: " + error);
+			connecting = false;
 		}
 	}
 
@@ -135,7 +136,7 @@ public class ServerConnection : MonoBehaviour {
 		byte[] buffer = broadcast_message_buffer;
 		NetworkTransport.GetBroadcastConnectionMessage (socketId, buffer, broadcast_message_size, out size, out _error);
 
-		OnBroadcastMessage (address, port, buffer);
+		OnBroadcastMessage (address, port, new ArraySegment<byte> (buffer, 0, size).ToArray ());
 	}
 
 	protected virtual void OnBroadcastMessage (string ip, int port, byte[] message) {

@@ -116,13 +116,13 @@ namespace Oblerio
         }
 
         /// <summary>
-        /// Swaps each slot i with a random index in [0, i); int Random.Range excludes its maximum.
+        /// Swaps each slot i with a random index in [0, i]; int Random.Range excludes its maximum.
         /// </summary>
         void ShuffleCycle()
         {
             for (int i = wave_cycle.Length - 1; i > 0; i--)
             {
-                int n = UnityEngine.Random.Range(0, i);
+                int n = UnityEngine.Random.Range(0, i + 1);
                 Action<int> temp = wave_cycle[i];
                 wave_cycle[i] = wave_cycle[n];
                 wave_cycle[n] = temp;

@@ -187,6 +187,16 @@ namespace Oblerio.Tests
 			server.Initialize ();
 			Run (() => heard.Any (line => line.Contains ("] vrtps:") && line.Contains (":7778:MP-01")));
 			Host.Logged -= heard.Add;
+
+			// Both stopped and started again, the client joins the server's broadcast.
+			manager.StopClient ();
+			client.StopClient ();
+			client.StartAsClient ();
+			server.StopBroadcast ();
+			server.StartAsServer ("MP-01");
+			Run (() => manager.client != null);
+			Assert.NotEqual ("127.0.0.83", manager.networkAddress);
+			Assert.Equal (7778, manager.networkPort);
 		}
 
 		/// Sets the references the movement scripts of a body hold in the scene file.
@@ -210,21 +220,25 @@ namespace Oblerio.Tests
 		[Fact]
 		public void InputMovesBodiesOnTheHostAndAHitPushesABox ()
 		{
-			Rigidbody first = null, second = null, box = null;
+			Rigidbody first = null, second = null, box = null, remote = null;
 			Host.Scene (() => {
 				Object ("Network").AddComponent<UnityEngine.Networking.NetworkManager> ();
 				var camera = Object ("Camera").transform;
 				first = Body (camera, typeof (PlayerMoveInput2), typeof (PlayerMoveServer), typeof (PlayerMoveClient));
 				second = Body (camera, typeof (PlayerMoveInput), typeof (PlayerMoveMotor), typeof (PlayerMoveRemote));
+				// The host's copy of another client's body: its input comes by command.
+				remote = Body (camera, typeof (PlayerMoveMotor), typeof (PlayerMoveRemote));
+				remote.GetComponent<NetworkIdentity> ().isLocalPlayer = false;
 				box = Object ("Box").AddComponent<Rigidbody> ();
 				box.gameObject.AddComponent<NetworkBox> ();
 			});
 			UnityEngine.Networking.NetworkManager.singleton.StartHost ();
 			Host.SetAxis ("Vertical", 1f);
-			Host.Frames (1);
+			Host.Frames (3);
 			box.GetComponent<NetworkBox> ().ApplyHit (0, HitSourceType.PlayerShoot, Vector3.zero, new Vector3 (0f, 0f, 5f), box.position, 10);
+			remote.GetComponent<PlayerMoveMotor> ().Move (new PlayerMoveInputState (new Vector2 (0f, 1f), false, Vector3.forward, Vector3.right, Vector3.up, 0f));
 			Host.Run (0.5f);
-			Assert.True (first.position.z > 1f && second.position.z > 1f && box.position.z > 1f);
+			Assert.True (first.position.z > 1f && second.position.z > 1f && box.position.z > 1f && remote.position.z > 1f);
 			Assert.Empty (Host.Errors);
 		}
 
@@ -240,6 +254,8 @@ namespace Oblerio.Tests
 			}
 
 			public void Leave (int id) { OnDisconnectEvent (id, 0, null, 0, 0, 0); }
+
+			public void Data (int id, NetworkMessageType type) { OnDataEvent (id, 0, new[] { (byte)type }, 1, 1, 0); }
 		}
 
 		[Fact]
@@ -255,6 +271,8 @@ namespace Oblerio.Tests
 			server.AddOwnedObject (owned);
 
 			peers.Leave (3);
+			// A message that comes after its connection is gone is dropped.
+			peers.Data (3, NetworkMessageType.ServerOff);
 			Assert.False (NetworkManager.IsServer);
 			Assert.True (older.is_server && !younger.is_server);
 			Assert.Equal (new[] { owned }, older.owned_objects);

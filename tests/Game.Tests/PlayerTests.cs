@@ -245,7 +245,11 @@ namespace Oblerio.Tests
 			var grounded = new List<bool> ();
 			body.Move.IsGroundedChanged += grounded.Add;
 			Press ("Jump");
-			Assert.True (body.transform.position.y > 1f);
+			var height = body.transform.position.y;
+			Assert.True (height > 1f);
+			// A second press in the air gives no second jump.
+			Press ("Jump");
+			Assert.True (body.transform.position.y < height);
 			Host.Run (2f);
 			Assert.Equal (new[] { false, true }, grounded);
 			Assert.Equal (0f, body.transform.position.y, 0);

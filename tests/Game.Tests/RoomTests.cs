@@ -187,6 +187,8 @@ namespace Oblerio.Tests
 			Assert.True (Time.time < 3f);
 			int id = client.ClientID, drops = 0;
 			client.OnDisconnect += () => drops++;
+			var broadcast_sizes = new List<int> ();
+			client.Socket.OnBroadcast += (address, port, data) => broadcast_sizes.Add (data.Length);
 
 			Host.Pause (true);
 			Step (30);
@@ -194,6 +196,20 @@ namespace Oblerio.Tests
 			Until (() => client.IsConnected);
 			Assert.Equal (id, client.ClientID);
 			Assert.True (ServerLogged ("disconnected"));
+			// The server's broadcast carries no payload, and none is made up from the receive buffer.
+			Until (() => broadcast_sizes.Count > 0, 1500);
+			Assert.Equal (0, broadcast_sizes[0]);
+		}
+
+		[Fact]
+		public void AFallbackConnectThatFailsLeavesTheClientToTheNextBroadcast ()
+		{
+			Config.ServerIP = "";
+			Host.Scene (() => Object ("ClientManagerSpawner").AddComponent<ClientManagerSpawner> ());
+			ClientManagerSpawner.OnClientManagerSpawn (manager => client = manager.Connection);
+			Host.Run (3.5f);
+			StartServer ();
+			Until (() => client.IsConnected);
 		}
 
 		[Fact]
@@ -284,8 +300,7 @@ namespace Oblerio.Tests
 			PeerSend (NetworkMessageType.ShootAssaultRifle, id, from, to, back);
 			PeerSend (NetworkMessageType.ShootHeavyRifle, id, from, to, Vector3.zero);
 			PeerSend (NetworkMessageType.ShootShootgun, id, from, 2, to, back, to + Vector3.right, Vector3.zero);
-			// The heavy rifle plays its sound twice, once in its trace.
-			Until (() => shots.AudioSource.played.Count == 4);
+			Until (() => shots.AudioSource.played.Count == 3);
 			Assert.True (shots.MuzleFlashLight.enabled);
 			var rifle = (AssaultRifle)shots.Weapons["AssaultRifle"];
 			var heavy = (HeavyRifle)shots.Weapons["HeavyRifle"];
@@ -325,6 +340,9 @@ namespace Oblerio.Tests
 			});
 			byte[] got = null;
 			link.OnReceived += data => got = got ?? data.ToArray ();
+			Step ();
+			// A connect that fails at once does not keep the search from connecting.
+			link.Connect ("", Config.ServerPort);
 			StartServer ();
 			Until (() => link.connected);
 			Assert.True (Time.time >= 3f);

@@ -101,7 +101,8 @@ namespace Oblerio.Tests
 				volume.gameObject.AddComponent<SpawnVolumeSettings> ().Prefab = Host.Prefab ("Settings", null);
 				runner = Object ("Runner").transform;
 				runner.gameObject.AddComponent<Animator> ();
-				runner.gameObject.AddComponent<Player03> ();
+				runner.gameObject.AddComponent<Player03> ().CameraDirection = Object ("Camera").transform;
+				runner.GetComponent<Player03> ().CameraDirection.rotation = Quaternion.Euler (0f, 90f, 0f);
 				wheel = Object ("Wheel").transform;
 				wheel.gameObject.AddComponent<LevelPart06Rotate01> ();
 				rider = Object ("Rider", wheel).transform;
@@ -114,7 +115,8 @@ namespace Oblerio.Tests
 			Assert.Equal (90f, body.rotation.eulerAngles.y, 1);
 			Assert.Equal (point.position, volume.GetChild (0).position);
 			Assert.Equal (1f, runner.GetComponent<Animator> ().GetFloat ("speed"), 3);
-			Assert.InRange (runner.rotation.eulerAngles.y, 1f, 45f);
+			// Turning toward 135 degrees (45 from a camera at 90), not chasing its own facing.
+			Assert.InRange (runner.rotation.eulerAngles.y, 70f, 135f);
 			Assert.Equal (5f, wheel.rotation.eulerAngles.z, 1);
 			Assert.Equal (0f, Vector3.Angle (rider.up, Vector3.up), 1);
 		}
