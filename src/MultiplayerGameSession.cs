@@ -61,14 +61,12 @@ public class MultiplayerGameSession : GameSession {
 	/// </summary>
 	protected virtual void OnWinMessage (PlayerInfo pi, NetworkMessageType type, NetworkReader reader) {
 		StartCoroutine (Reboot ());
-		if (OnMatchResult != null)
-			OnMatchResult("YOU WIN!!!", true);
+		OnMatchResultExec("YOU WIN!!!", true);
 	}
 
 	protected virtual void OnFailMessage (PlayerInfo pi, NetworkMessageType type, NetworkReader reader) {
 		StartCoroutine (Reboot ());
-		if (OnMatchResult != null)
-			OnMatchResult("YOU FAIL", false);
+		OnMatchResultExec("YOU FAIL", false);
 	}
 
 	protected virtual void OnMatchResultExec(string msg, bool win ) {

@@ -206,16 +206,17 @@ namespace Oblerio
 
             if (IsGrounded)
             {
-                if (!input.jump)
-                    was_grounded_time = Time.time;
                 if (input.run)
                 {
                     movement *= RunSpeed;
                 }
-                // While grounded, jump_power is reset to InitJumpPower except on the step a jump
-                // starts.
+                // While grounded, jump_power and the grace time are reset except on the step a
+                // jump starts.
                 if(!input.jump)
+                {
                     jump_power = InitJumpPower;
+                    was_grounded_time = Time.time;
+                }
             }
             else
             {
