@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Oblerio.Tests
 {
-	/// Boot, missions menu, pause menu, volume and the invite popup (J3, J14..J17).
+	/// Boot, missions menu, pause menu, volume and the invite popup.
 	public class MenuTests : EngineTest
 	{
 		readonly List<string> log = new List<string> ();

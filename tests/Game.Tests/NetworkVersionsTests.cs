@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Oblerio.Tests
 {
-	/// The LAN deathmatch scene (J22) of one game instance, and what a test reads of it.
+	/// The LAN deathmatch scene of one game instance, and what a test reads of it.
 	public static class Deathmatch
 	{
 		public const string A = "127.0.0.81", B = "127.0.0.82";

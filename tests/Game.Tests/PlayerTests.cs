@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Oblerio.Tests
 {
-	/// J10-J12: the local body from its spawner, its camera rig, its weapons and a target with two hit handlers.
+	/// The local body from its spawner, its camera rig, its weapons and a target with two hit handlers.
 	public class PlayerTests : EngineTest
 	{
 		LocalPlayer body;

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Oblerio.Tests
 {
-	/// The room client (J1, J2, J4, J7, J8, J9) against the room server stand-in, in-process on 127.0.0.4.
+	/// The room client against the room server stand-in, in-process on 127.0.0.4.
 	public class RoomTests : EngineTest
 	{
 		RoomServer server;
@@ -180,7 +180,7 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void J1_ClientFindsTheServerByBroadcastAndReconnectsAfterPause ()
+		public void ClientFindsTheServerByBroadcastAndReconnectsAfterPause ()
 		{
 			Connect ("Lobby");
 			// Found by the broadcast, before the 3 s fallback to Config's address.
@@ -213,7 +213,7 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void J2_CountsInvitesAndSceneNoticesReachTheServerAndBack ()
+		public void CountsInvitesAndSceneNoticesReachTheServerAndBack ()
 		{
 			var counts = new List<int> ();
 			string invite = null;
@@ -234,7 +234,7 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void J4_TwoClientsInOneRoomSeeEachOtherSpawnMoveAndLeave ()
+		public void TwoClientsInOneRoomSeeEachOtherSpawnMoveAndLeave ()
 		{
 			Host.AddScene ("Lobby", () => { });
 			Connect ("Arena", Arena ());
@@ -288,7 +288,7 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void J7_RemoteShotsReplayOnTheShootersBody ()
+		public void RemoteShotsReplayOnTheShootersBody ()
 		{
 			Connect ("Arena", Arena ());
 			Until (() => players.LocalPlayer != null);
@@ -318,7 +318,7 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void J8_HealthMonitorReportsEveryFiveSeconds ()
+		public void HealthMonitorReportsEveryFiveSeconds ()
 		{
 			Host.Platform = RuntimePlatform.LinuxPlayer;
 			Connect ("Arena", Arena (build: () => Object ("Health").AddComponent<NetworkObject> ().gameObject.AddComponent<HealthMonitor> ()));
@@ -330,7 +330,7 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void J9_PartySearchConnectsAfterThreeSecondsAndReconnects ()
+		public void PartySearchConnectsAfterThreeSecondsAndReconnects ()
 		{
 			ServerConnection link = null;
 			Host.Scene (() => {
