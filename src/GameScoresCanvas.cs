@@ -28,14 +28,14 @@ namespace Oblerio
             manager.OnPlayerDisconnected += OnPlayerDisconnect;
         }
 
-        void OnPlayerConnect(RemotePlayer obj)
+        void OnPlayerConnect(RemotePlayer remote_player)
         {
             ScoresText.enabled = true;
             WinnerText.enabled = true;
             WaitPlayersText.enabled = false;
         }
 
-        void OnPlayerDisconnect(RemotePlayer obj)
+        void OnPlayerDisconnect(RemotePlayer remote_player)
         {
             if (manager.RemotePlayers.Count == 0)
             {
@@ -45,7 +45,7 @@ namespace Oblerio
             }
         }
 
-        void OnUpdated(NetworkScores obj)
+        void OnUpdated(NetworkScores sender)
         {
             string score_text = "     SCORES:     \n";
 
@@ -64,7 +64,7 @@ namespace Oblerio
             Image.color = DefaultColor;
         }
 
-        void OnWinner(NetworkScores arg1, ScoreItem score)
+        void OnWinner(NetworkScores sender, ScoreItem score)
         {
             ScoresText.text = string.Empty;
             WinnerText.text = "WINNER\n" + score.name;
