@@ -78,7 +78,7 @@ namespace Oblerio
         {
             // Placed one tenth of the normal off the surface and facing along it; a normal of
             // (0,1,0) puts the effect 0.1 above the hit point.
-            var item = PoolManager.Pool(HitPrefabName, pos + normal / 10, Quaternion.LookRotation(normal));
+            PoolManager.Pool(HitPrefabName, pos + normal / 10, Quaternion.LookRotation(normal));
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ public class HealthMonitor : NetworkComponent {
 			serial = jo.GetStatic<string>("SERIAL");
 		}
 
-		NetworkWriter writer = null;
+		NetworkWriter writer;
 
 		var wait = new WaitForSeconds(5f);
 		// Stops once the component is disabled; it checks only after each 5 second wait.
