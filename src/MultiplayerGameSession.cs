@@ -102,12 +102,12 @@ public class MultiplayerGameSession : GameSession {
 			InstantiatePlayerDeathPrefab (local_payer.transform.position, Quaternion.identity);
 		}
 
-		var wait1 = new WaitForSeconds (0.1f);
+		var wait = new WaitForSeconds (0.1f);
 		// With 4 remote players the effects finish after about 0.4 seconds.
 		foreach (KeyValuePair<int, PlayerInfo> remote in Players.Players) {
 			remote.Value.PlayerBody.gameObject.SetActive(false);
 			InstantiatePlayerDeathPrefab (remote.Value.PlayerBody.transform.position, Quaternion.identity);
-			yield return wait1;
+			yield return wait;
 		}
 	}
 }

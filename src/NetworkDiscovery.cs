@@ -213,15 +213,15 @@ namespace Oblerio
 			}
 
 			// If client, also listen
-			int outHostId;
 			int connectionId;
+			int channelId;
 			int receivedSize;
 			byte error;
 
 			// Drains every queued event this frame until Nothing comes back.
 			NetworkEventType networkEvent = NetworkEventType.DataEvent;
 			do {
-				networkEvent = NetworkTransport.ReceiveFromHost (hostId, out outHostId, out connectionId, msgInBuffer, kMaxBroadcastMsgSize, out receivedSize, out error);
+				networkEvent = NetworkTransport.ReceiveFromHost (hostId, out connectionId, out channelId, msgInBuffer, kMaxBroadcastMsgSize, out receivedSize, out error);
 
 				if (networkEvent == NetworkEventType.BroadcastEvent) {
 					NetworkTransport.GetBroadcastConnectionMessage (hostId, msgInBuffer, kMaxBroadcastMsgSize, out receivedSize, out error);

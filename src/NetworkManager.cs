@@ -82,21 +82,21 @@ namespace Oblerio
         {
             OnUpdate();
 
-            int recHostId;  //инфо: в каком хосте локального компьютера пришло сообщение
             int recConnectionId;  //инфо: от какого удалённого хоста пришло сообщение
             int recChannelId; //инфо: по какому с каналу пришло сообщение
+            int recSize; //инфо: сколько байт сообщения пришло в буфер
             byte error;  //код ошибки, если она произошла
 
             NetworkEventType recEvent;  //тип сообщения. Если NetworkEventType.Nothing сообщений нет
             do  //выбираем кто как пришло
             {
-                recEvent = NetworkTransport.ReceiveFromHost(socketId, out recHostId, out recConnectionId, receive_message_buffer, receive_message_size, out recChannelId, out error);
+                recEvent = NetworkTransport.ReceiveFromHost(socketId, out recConnectionId, out recChannelId, receive_message_buffer, receive_message_size, out recSize, out error);
                 switch (recEvent)
                 {
-                    case NetworkEventType.BroadcastEvent: OnBroadcastEvent(recHostId, recConnectionId, receive_message_buffer, receive_message_size, recChannelId, error); break;
-                    case NetworkEventType.ConnectEvent: OnConnectEvent(recHostId, recConnectionId, receive_message_buffer, receive_message_size, recChannelId, error); break;
-                    case NetworkEventType.DataEvent: OnDataEvent(recHostId, recConnectionId, receive_message_buffer, receive_message_size, recChannelId, error); break;
-                    case NetworkEventType.DisconnectEvent: OnDisconnectEvent(recHostId, recConnectionId, receive_message_buffer, receive_message_size, recChannelId, error); break;
+                    case NetworkEventType.BroadcastEvent: OnBroadcastEvent(recConnectionId, recChannelId, receive_message_buffer, receive_message_size, recSize, error); break;
+                    case NetworkEventType.ConnectEvent: OnConnectEvent(recConnectionId, recChannelId, receive_message_buffer, receive_message_size, recSize, error); break;
+                    case NetworkEventType.DataEvent: OnDataEvent(recConnectionId, recChannelId, receive_message_buffer, receive_message_size, recSize, error); break;
+                    case NetworkEventType.DisconnectEvent: OnDisconnectEvent(recConnectionId, recChannelId, receive_message_buffer, receive_message_size, recSize, error); break;
                 }
             } while (recEvent != NetworkEventType.Nothing);
         }
@@ -106,11 +106,11 @@ namespace Oblerio
         {
             string senderAddr;
             int senderPort;
-            byte error2;
-            NetworkTransport.GetBroadcastConnectionInfo(socketId, out senderAddr, out senderPort, out error2);
-            byte error3;
+            byte infoError;
+            NetworkTransport.GetBroadcastConnectionInfo(socketId, out senderAddr, out senderPort, out infoError);
+            byte messageError;
             int recSize;
-            NetworkTransport.GetBroadcastConnectionMessage(socketId, broadcast_message_buffer, broadcast_message_size, out recSize, out error3);
+            NetworkTransport.GetBroadcastConnectionMessage(socketId, broadcast_message_buffer, broadcast_message_size, out recSize, out messageError);
             OnBroadcastMessage(senderAddr, senderPort, broadcast_message_buffer);
         }
 
@@ -156,8 +156,8 @@ namespace Oblerio
             int port;
             NetworkID network;
             NodeID node;
-            byte error2;
-            NetworkTransport.GetConnectionInfo(socketId, recConnectionId, out address, out port, out network, out node, out error2);
+            byte infoError;
+            NetworkTransport.GetConnectionInfo(socketId, recConnectionId, out address, out port, out network, out node, out infoError);
             OnConnectEvent(recConnectionId, recChannelId, address, port, network, node, error);
         }
 
@@ -313,13 +313,13 @@ namespace Oblerio
         {
             NetworkConnection older_connection = null;
             NetworkConnection cur_server_connection = null;
-            foreach (KeyValuePair<int, NetworkConnection> a in connections_by_id)
+            foreach (KeyValuePair<int, NetworkConnection> entry in connections_by_id)
             {
-                if (older_connection == null || older_connection.start_time > a.Value.start_time)
+                if (older_connection == null || older_connection.start_time > entry.Value.start_time)
                 {
-                    older_connection = a.Value;
+                    older_connection = entry.Value;
                 }
-                if (a.Value.is_server) cur_server_connection = a.Value;
+                if (entry.Value.is_server) cur_server_connection = entry.Value;
             }
 
             if (older_connection != null && older_connection.start_time < start_time)
