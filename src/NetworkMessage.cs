@@ -121,7 +121,7 @@ namespace Oblerio
 			{
 				// A nonzero ID takes priority; otherwise the runtime uid is used, -1 until it is
 				// assigned.
-				return (int)ID != 0 ?(int)ID: (int)uid;
+				return (int)ID != 0 ?(int)ID: uid;
 			}
 			set
 			{
