@@ -76,7 +76,7 @@ public class RoomManager : MonoBehaviour {
 		CallClientReadyCallbacks();
 	}
 
-	void Conection_OnReceive (NetworkMessageType type, NetworkReader reader, int channel_id, byte[] arg3) {
+	void Conection_OnReceive (NetworkMessageType type, NetworkReader reader, int channel_id, byte[] data) {
 		// Every routed message starts with the target object id.
 		int oid = reader.ReadInt32();
 

@@ -10,13 +10,13 @@ namespace Oblerio
 		{
 			// Child of this object with a zeroed local transform, so it sits exactly at the
 			// spawner.
-			GameObject prefab = Instantiate(Prefab) as GameObject;
-			prefab.transform.SetParent(transform);
-			prefab.transform.localPosition = Vector3.zero;
-			prefab.transform.localScale = Vector3.one;
-			prefab.transform.localRotation = Quaternion.identity;
+			GameObject instance = Instantiate(Prefab) as GameObject;
+			instance.transform.SetParent(transform);
+			instance.transform.localPosition = Vector3.zero;
+			instance.transform.localScale = Vector3.one;
+			instance.transform.localRotation = Quaternion.identity;
 			
-			Spawned(prefab);
+			Spawned(instance);
 		}
 	}
 }
