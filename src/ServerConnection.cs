@@ -182,7 +182,7 @@ public class ServerConnection : MonoBehaviour {
 		// The message type is read but the whole buffer, of receive buffer size, is passed to
 		// listeners.
 		var reader = new NetworkReader(recBuffer );
-		NetworkMessageType type = reader.ReadMessageType();
+		reader.ReadMessageType();
 		if (OnReceived != null) {
 			OnReceived(recBuffer);
 		}
