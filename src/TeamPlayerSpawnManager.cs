@@ -26,8 +26,8 @@ public class TeamPlayerSpawnManager : PlayerSpawnManager {
 			}
 
 			team_points = new List<Transform>();
-			TeamSpawnPoint[] array = FindObjectsOfType<TeamSpawnPoint>();
-			foreach(TeamSpawnPoint point in array) {
+			TeamSpawnPoint[] spawn_points = FindObjectsOfType<TeamSpawnPoint>();
+			foreach(TeamSpawnPoint point in spawn_points) {
 				if (point.TeamID == Players.TeamID) {
 					team_points.Add(point.transform);
 				}

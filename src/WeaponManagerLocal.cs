@@ -229,14 +229,14 @@ namespace Oblerio
             onAmmoCountChanged(this, 0);
         }
 
-        private void onAmmoCountChanged(WeaponManagerLocal shoot, int diff)
+        private void onAmmoCountChanged(WeaponManagerLocal weapons, int diff)
         {
             // The aim is shown only while ammo is above zero.
-            if (shoot.AmmoCount > 0 && !this.player.Camera.Aim.gameObject.activeSelf)
+            if (weapons.AmmoCount > 0 && !this.player.Camera.Aim.gameObject.activeSelf)
             {
                 this.player.Camera.Aim.gameObject.SetActive(true);
             }
-            if (shoot.AmmoCount == 0 && this.player.Camera.Aim.gameObject.activeSelf)
+            if (weapons.AmmoCount == 0 && this.player.Camera.Aim.gameObject.activeSelf)
             {
                 this.player.Camera.Aim.gameObject.SetActive(false);
             }

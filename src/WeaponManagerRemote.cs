@@ -24,13 +24,13 @@ namespace Oblerio
 
             this.Weapons = new Dictionary<string, BaseWeapon>();
             
-            var gens = this.GetComponentsInChildren<BaseWeapon>();
-            foreach (var gen in gens)
+            var child_weapons = this.GetComponentsInChildren<BaseWeapon>();
+            foreach (var weapon in child_weapons)
             {
-                gen.Manager = this;
-                gen.ListenRemoteEvents(net);
+                weapon.Manager = this;
+                weapon.ListenRemoteEvents(net);
                 // Keyed by object name; two weapons with the same name make Add throw.
-                Weapons.Add(gen.gameObject.name, gen);
+                Weapons.Add(weapon.gameObject.name, weapon);
             }
         }
     }
