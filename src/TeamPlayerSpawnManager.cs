@@ -36,8 +36,7 @@ public class TeamPlayerSpawnManager : PlayerSpawnManager {
 
 		// Random.Range with ints excludes the max, so index stays in range when there are points.
 		int index = UnityEngine.Random.Range(0, team_points.Count);
-		Transform point0 = team_points[index];
-		return point0;
+		return team_points[index];
 
 	}
 
