@@ -38,7 +38,7 @@ public class PauseMenuMultiplayerState : MonoBehaviour {
         button.enabled = ClientManager.OnlinePlayersCount > 0;
     }
 
-    void OnButtonClick (MenuButton obj) {
+    void OnButtonClick (MenuButton clicked_button) {
         AnalyticsApi.LogEvent (name, "multiplayer.start.from.pause", "scene", InviteToMultiplayerSettings.MultiplayerScene);
     }
 }

@@ -177,13 +177,13 @@ namespace Oblerio
             // When the camera looks almost straight down or up, its forward has almost no
             // horizontal part, so the camera's up (or its negative) stands in to keep the
             // flattened direction defined.
-            float d = Vector3.Angle(input.forward, Vector3.down);
+            float angle = Vector3.Angle(input.forward, Vector3.down);
             Vector3 proj = input.forward;
-            if (d < 10f)
+            if (angle < 10f)
             {
                 proj = input.up;
             }
-            else if (d > 170)
+            else if (angle > 170)
             {
                 proj = -input.up;
             }
@@ -285,9 +285,9 @@ namespace Oblerio
             model_transform.localScale = scale2;
         }
 
-        IEnumerator landing(float force)
+        IEnumerator landing(float vertical_speed)
         {
-            if (force < -5)
+            if (vertical_speed < -5)
             {
                 Vector3 scale1 = new Vector3(1, LandAnimationScale, 1);
                 Vector3 scale2 = new Vector3(1, 1, 1);

@@ -79,10 +79,10 @@ namespace Oblerio
 			
 			if (isClient) {
 				// Camera target leads the body by velocity/7, so 7 m/s puts it one metre ahead.
-				Vector3 vel = trans.position + Vel / CameraTargetDisplace;
+				Vector3 target_pos = trans.position + Vel / CameraTargetDisplace;
 				
 				// A fixed 0.05 per frame, so this smoothing depends on frame rate.
-				CameraTarget.position = Vector3.Lerp (CameraTarget.position, vel, 0.05f);
+				CameraTarget.position = Vector3.Lerp (CameraTarget.position, target_pos, 0.05f);
 			}
 		}
 
