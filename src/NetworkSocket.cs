@@ -145,7 +145,7 @@ namespace Oblerio {
 			byte error;
 
 			// A null payload is sent with length 0.
-			bool broadcast_started = NetworkTransport.StartBroadcastDiscovery ( 
+			NetworkTransport.StartBroadcastDiscovery ( 
 				SocketID,
 				Broadcast.Port,
 				Broadcast.Key,

@@ -92,8 +92,6 @@ namespace Oblerio
 
 		protected virtual IEnumerator toggle(bool time_only)
 		{
-			var fade_speed = 9f;
-
 			// State flips before anything else, so listeners see the new state even if the
 			// coroutine stops early.
 			in_pause = !in_pause;
