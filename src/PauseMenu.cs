@@ -79,9 +79,9 @@ namespace Oblerio
 			// Back only closes the menu; it never opens it.
 			var back_pressed  = (in_pause && back_action != null && back_action.WasPressed);
 			// Escape toggles only in builds, never in the editor.
-			var editor_esc    = !Application.isEditor && Input.GetKeyDown(KeyCode.Escape);
+			var build_esc     = !Application.isEditor && Input.GetKeyDown(KeyCode.Escape);
 
-			if (pause_pressed || back_pressed || editor_esc)
+			if (pause_pressed || back_pressed || build_esc)
 				Toggle(false);
 		}
 
