@@ -8,7 +8,7 @@ namespace Oblerio
         public Section      RoomSection;
 
         private BreakThrough01GameSession   session;
-        private BreakThrough01RoomEnemies   enemy;
+        private BreakThrough01RoomEnemies   room_enemies;
 
         public BreakThrough01Room() {}
 
@@ -17,8 +17,8 @@ namespace Oblerio
             PointCountCollected = 0;
 
             session = FindObjectOfType<BreakThrough01GameSession>();
-            enemy = GetComponent<BreakThrough01RoomEnemies>();
-            enemy.OnEnemyDestroyed += Enemy_OnEnemyDestroyed;
+            room_enemies = GetComponent<BreakThrough01RoomEnemies>();
+            room_enemies.OnEnemyDestroyed += Enemy_OnEnemyDestroyed;
             RoomSection.ActiveStateChanged += RoomSection_ActiveStateChanged;
             RoomSection.VisibleStateChanged += RoomSection_VisibleStateChanged;
 
@@ -38,12 +38,12 @@ namespace Oblerio
             {
                 // Showing the room respawns enemies and resets the target total to the count
                 // returned for the current mission level.
-                PointCountTotal = enemy.Activate(session.MissionLevel);
+                PointCountTotal = room_enemies.Activate(session.MissionLevel);
             }
             else
             {
                 // Hiding the room clears its enemies; the collected count is left as it is.
-                enemy.Deactivate();
+                room_enemies.Deactivate();
             }
         }
 
