@@ -179,10 +179,7 @@ public class ServerConnection : MonoBehaviour {
 	}
 
 	protected virtual void OnDataEvent (int recConnectionId, int recChannelId, byte[] recBuffer, int bufferSize, int dataSize, byte error) {
-		// The message type is read but the whole buffer, of receive buffer size, is passed to
-		// listeners.
-		var reader = new NetworkReader(recBuffer );
-		reader.ReadMessageType();
+		// The whole buffer, of receive buffer size, is passed to listeners.
 		if (OnReceived != null) {
 			OnReceived(recBuffer);
 		}
